@@ -118,7 +118,6 @@ public class Targeter
 	private Action<LocalTargetInfo> action;
 	private Pawn caster;
 
-
 	public void BeginTargeting(TargetingParameters targetParams, Action<LocalTargetInfo> action, Pawn caster = null)
 	{
 		parameters = targetParams;

@@ -40,10 +40,11 @@ public static class LoadedModManager
 		foreach (string file in Files(rootDir, "Languages/English/Keyed", "*.xml"))
 			foreach (XElement e in XDocument.Load(file).Root.Elements()) Translator.keyed[e.Name.LocalName] = e.Value;
 		List<Type> types = Files(rootDir, "Assemblies", "*.dll").SelectMany(f => LoadAssembly(f).GetTypes()).ToList();
+		List<Type> defTypes = types.Concat(typeof(Def).Assembly.GetTypes()).ToList();
 		foreach (string file in Files(rootDir, "Defs", "*.xml"))
 			foreach (XElement e in XDocument.Load(file).Root.Elements())
 			{
-				Def def = ParseDef(e, types.Concat(typeof(Def).Assembly.GetTypes()).ToList());
+				Def def = ParseDef(e, defTypes);
 				defs[def.defName] = def;
 			}
 		foreach (Type t in types.Where(t => t.IsDefined(typeof(DefOfAttribute), false)))
@@ -60,7 +61,6 @@ public static class LoadedModManager
 		return Directory.Exists(dir) ? Directory.GetFiles(dir, pattern, SearchOption.AllDirectories) : new string[0];
 	}
 
-	// A copy already loaded under the same name is reused, so the mod's statics exist once.
 	private static Assembly LoadAssembly(string path)
 	{
 		string name = AssemblyName.GetAssemblyName(path).Name;
@@ -260,7 +260,6 @@ public class Listing_Standard
 
 public class Dialog_ModSettings(Mod mod)
 {
-
 	public void DoWindowContents()
 	{
 		Widgets.drawn.Clear();
@@ -268,7 +267,6 @@ public class Dialog_ModSettings(Mod mod)
 		Widgets.click = null;
 	}
 
-	// Clicks the first control drawn with this text, atX along its width; draws two frames.
 	public void Click(string text, float atX = .5f)
 	{
 		Rect r = Widgets.drawn.First(d => d.text == text).rect;

@@ -152,7 +152,6 @@ public static class ReachabilityUtility
 {
 	public static bool CanReach(this Pawn pawn, LocalTargetInfo dest, PathEndMode peMode, Danger maxDanger) => pawn.Spawned && FindPath(pawn, dest.Cell, peMode) != null;
 
-	// Breadth-first over walkable cells; Touch modes end next to the destination, OnCell on it.
 	internal static List<IntVec3> FindPath(Pawn pawn, IntVec3 dest, PathEndMode peMode)
 	{
 		var cameFrom = new Dictionary<IntVec3, IntVec3> { [pawn.Position] = pawn.Position };
@@ -209,7 +208,6 @@ public static class Toils_Goto
 
 public static class Toils_Haul
 {
-	// The flags tune stack counts, which a whole pawn doesn't have; the stand-in takes them unread.
 	public static Toil StartCarryThing(TargetIndex haulableInd, params bool[] flags)
 	{
 		var toil = new Toil();
