@@ -1,0 +1,24 @@
+using Blues;
+using Verse;
+
+static class Game
+{
+	static readonly string Root = FindRoot();
+
+	public static string SettingsFile => Path.Combine(GenFilePaths.ConfigFolderPath, "Mod_blues.carrypawns_ThrowSet.xml");
+
+	static string FindRoot()
+	{
+		string dir = AppContext.BaseDirectory;
+		while (!File.Exists(Path.Combine(dir, "About", "About.xml"))) dir = Path.GetDirectoryName(dir)!;
+		return dir;
+	}
+
+	public static BluesThrow Load(string settings = "<ModSettings />")
+	{
+		GenFilePaths.ConfigFolderPath = Path.Combine(Path.GetTempPath(), "blues-tests");
+		Directory.CreateDirectory(GenFilePaths.ConfigFolderPath);
+		if (settings != null) File.WriteAllText(SettingsFile, settings);
+		return (BluesThrow)LoadedModManager.LoadMod(Root).Single();
+	}
+}
