@@ -9,10 +9,5 @@ if (Directory.Exists(GenFilePaths.ConfigFolderPath)) Directory.Delete(GenFilePat
 
 Mod mod = LoadedModManager.LoadMod(root).Single();
 Console.WriteLine($"Settings entry: {mod.SettingsCategory()}");
-PrintSettings();
-
-void PrintSettings()
-{
-	foreach (FieldInfo field in mod.GetType().Assembly.GetType("Blues.ThrowSet")!.GetFields(BindingFlags.Public | BindingFlags.Static))
-		Console.WriteLine($"  {field.Name} = {field.GetValue(null)}");
-}
+foreach (FieldInfo field in mod.GetType().Assembly.GetType("Blues.ThrowSet")!.GetFields(BindingFlags.Public | BindingFlags.Static))
+	Console.WriteLine($"  {field.Name} = {field.GetValue(null)}");

@@ -5,8 +5,6 @@ static class Game
 {
 	static readonly string Root = FindRoot();
 
-	public static string SettingsFile => Path.Combine(GenFilePaths.ConfigFolderPath, "Mod_blues.carrypawns_ThrowSet.xml");
-
 	static string FindRoot()
 	{
 		string dir = AppContext.BaseDirectory;
@@ -14,11 +12,11 @@ static class Game
 		return dir;
 	}
 
-	public static BluesThrow Load(string settings = "<ModSettings />")
+	public static BluesThrow Load(string settings)
 	{
 		GenFilePaths.ConfigFolderPath = Path.Combine(Path.GetTempPath(), "blues-tests");
 		Directory.CreateDirectory(GenFilePaths.ConfigFolderPath);
-		if (settings != null) File.WriteAllText(SettingsFile, settings);
+		File.WriteAllText(Path.Combine(GenFilePaths.ConfigFolderPath, "Mod_blues.carrypawns_ThrowSet.xml"), settings);
 		return (BluesThrow)LoadedModManager.LoadMod(Root).Single();
 	}
 }
