@@ -1,4 +1,4 @@
-// Plays the game's part through the stand-in: loads the mod and prints its settings.
+// Plays the game's part through the stand-in: loads the mod, prints its settings and edits them in the settings window.
 using System.Reflection;
 using Verse;
 
@@ -11,3 +11,18 @@ Mod mod = LoadedModManager.LoadMod(root).Single();
 Console.WriteLine($"Settings entry: {mod.SettingsCategory()}");
 foreach (FieldInfo field in mod.GetType().Assembly.GetType("Blues.ThrowSet")!.GetFields(BindingFlags.Public | BindingFlags.Static))
 	Console.WriteLine($"  {field.Name} = {field.GetValue(null)}");
+
+var window = new Dialog_ModSettings(mod);
+window.DoWindowContents();
+PrintWindow();
+window.Click("BluesMenuTextOption".Translate("BluesMenuTextThrow".Translate()));
+window.Click("BluesOpOr".Translate());
+PrintWindow();
+window.Close();
+foreach (string file in Directory.GetFiles(GenFilePaths.ConfigFolderPath)) Console.WriteLine($"\nSaved {Path.GetFileName(file)}:\n{File.ReadAllText(file)}");
+
+void PrintWindow()
+{
+	Console.WriteLine("\nSettings window:");
+	foreach (var (_, text, kind) in Widgets.drawn) Console.WriteLine($"  {kind}: {text}");
+}

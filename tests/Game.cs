@@ -12,11 +12,11 @@ static class Game
 		return dir;
 	}
 
-	public static BluesThrow Load(string settings)
+	public static BluesThrow Load(string settings = "<ModSettings />")
 	{
 		GenFilePaths.ConfigFolderPath = Path.Combine(Path.GetTempPath(), "blues-tests");
 		Directory.CreateDirectory(GenFilePaths.ConfigFolderPath);
-		File.WriteAllText(Path.Combine(GenFilePaths.ConfigFolderPath, "Mod_blues.carrypawns_ThrowSet.xml"), settings);
+		if (settings != null) File.WriteAllText(Path.Combine(GenFilePaths.ConfigFolderPath, "Mod_blues.carrypawns_ThrowSet.xml"), settings);
 		return (BluesThrow)LoadedModManager.LoadMod(Root).Single();
 	}
 }
