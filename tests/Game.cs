@@ -1,5 +1,9 @@
 using Blues;
 using Verse;
+using Xunit;
+
+// ThrowSet is static: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 static class Game
 {
