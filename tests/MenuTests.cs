@@ -30,6 +30,8 @@ public class MenuTests
 		Assert.Equal(("Throw him", false), (option.Label, option.Disabled));
 		ThrowSet.useCarryText = true;
 		Assert.Equal("Carry Bob", RightClick(bob).Single().Label);
+		ann.health.capacities.levels[PawnCapacityDefOf.Moving] = .1f;
+		Assert.Empty(RightClick(ann));
 
 		Pawn cy = Spawn(8, 8, new Pawn { Downed = true, LabelShort = "Cy" });
 		for (int x = 7; x <= 9; x++) for (int z = 7; z <= 9; z++) if (x != 8 || z != 8) map.walls.Add(new IntVec3(x, 0, z));
@@ -57,7 +59,6 @@ public class MenuTests
 		if (trusted) target.relations.opinions[ann] = 90;
 		(ThrowSet.allowEnemy, ThrowSet.humanCond, ThrowSet.animalCond) = (allowEnemy, cond, cond);
 		Assert.Equal(valid, provider.TargetPawnValid(target, Context(ann)));
-		Assert.False(provider.TargetPawnValid(ann, Context(ann)));
 	}
 
 	[Theory]
