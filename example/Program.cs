@@ -1,4 +1,4 @@
-// Plays the game's part through the stand-in: loads the mod, prints its settings, edits them in the settings window and right-clicks pawns on a map.
+// Plays the game's part through the stand-in: loads the mod, prints its settings, edits them in the settings window, right-clicks pawns on a map and carries Bob.
 using System.Reflection;
 using RimWorld;
 using Verse;
@@ -27,7 +27,7 @@ var map = new Map(12, 8);
 for (int z = 0; z < 6; z++) map.walls.Add(new IntVec3(6, 0, z));
 for (int x = 8; x <= 10; x++) for (int z = 3; z <= 5; z++) if (x != 9 || z != 4) map.walls.Add(new IntVec3(x, 0, z));
 Pawn ann = Spawn(new Pawn { LabelShort = "Ann", Faction = Faction.OfPlayer, gender = Gender.Female }, 1, 1);
-Spawn(new Pawn { LabelShort = "Bob", gender = Gender.Male, Downed = true }, 3, 3);
+Pawn bob = Spawn(new Pawn { LabelShort = "Bob", gender = Gender.Male, Downed = true }, 3, 3);
 Spawn(new Pawn { LabelShort = "Dan", gender = Gender.Male }, 4, 1).relations.opinions[ann] = -20;
 Spawn(new Pawn { LabelShort = "Eve", gender = Gender.Female, Downed = true }, 9, 4);
 Spawn(new Pawn { LabelShort = "Rex", animal = true, Faction = Faction.OfPlayer }, 2, 5);
@@ -38,6 +38,19 @@ foreach (Pawn target in map.Pawns.Where(p => p != ann))
 	List<FloatMenuOption> options = FloatMenuMakerMap.GetOptions(new List<Pawn> { ann }, target.Position);
 	Console.WriteLine($"  {target.LabelShort}: " + (options.Any() ? string.Join("; ", options.Select(o => o.Label + (o.Disabled ? " (disabled)" : ""))) : "no option"));
 }
+
+FloatMenuMakerMap.GetOptions(new List<Pawn> { ann }, bob.Position).Single().Chosen();
+foreach (var cell in new[] { new IntVec3(6, 0, 2), new IntVec3(10, 0, 1) })
+	Console.WriteLine($"\nClicked {cell}: " + (Find.Targeter.ClickCell(cell) ? "accepted" : "refused"));
+string last = "";
+for (int tick = 1; tick <= 100 && ann.jobs.curJob != null; tick++)
+{
+	map.Tick();
+	string now = $"Ann {ann.Position}, Bob " + (bob.Spawned ? bob.Position.ToString() : "carried");
+	if (now != last) Console.WriteLine($"  tick {tick}: {now}");
+	last = now;
+}
+Console.WriteLine($"Bob lies at {bob.Position}; Ann carries {ann.carryTracker.CarriedThing?.LabelShort ?? "nothing"}.");
 
 Pawn Spawn(Pawn pawn, int x, int z) => (Pawn)GenSpawn.Spawn(pawn, new IntVec3(x, 0, z), map);
 

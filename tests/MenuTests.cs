@@ -39,6 +39,34 @@ public class MenuTests
 		Assert.Equal(("Ann can't reach Cy", true), (option.Label, option.Disabled));
 	}
 
+	[Fact]
+	public void ChosenOptionCarriesThePawnOntoTheClickedCell()
+	{
+		map.walls.Add(new IntVec3(3, 0, 5));
+		RightClick(bob).Single().Chosen();
+		Assert.False(Find.Targeter.ClickCell(new IntVec3(3, 0, 5)));
+		Assert.True(Find.Targeter.ClickCell(new IntVec3(6, 0, 6)));
+		for (int tick = 0; tick < 30 && ann.jobs.curJob != null; tick++) map.Tick();
+		Assert.Equal((null, new IntVec3(6, 0, 6), true, null), (ann.jobs.curJob, bob.Position, bob.Spawned, ann.carryTracker.CarriedThing));
+	}
+
+	[Fact]
+	public void ReservedPawnRefusesASecondCarrierAndSwitchingOffDropsIt()
+	{
+		RightClick(bob).Single().Chosen();
+		Find.Targeter.ClickCell(new IntVec3(8, 0, 8));
+		Pawn dan = Spawn(1, 3, new Pawn { Faction = Faction.OfPlayer });
+		FloatMenuMakerMap.GetOptions(new List<Pawn> { dan }, bob.Position).Single().Chosen();
+		Find.Targeter.ClickCell(new IntVec3(2, 0, 8));
+		Assert.Null(dan.jobs.curJob);
+		for (int tick = 0; tick < 10 && ann.carryTracker.CarriedThing == null; tick++) map.Tick();
+		map.Tick();
+		ThrowSet.enableMod = false;
+		map.Tick();
+		Assert.Equal((null, ann.Position, true), (ann.jobs.curJob, bob.Position, bob.Spawned));
+		Assert.Empty(map.reservations);
+	}
+
 	[Theory]
 	[InlineData(false, true, true, false, 2, 1f, false, true)]
 	[InlineData(false, false, true, false, 1, .1f, false, false)]
