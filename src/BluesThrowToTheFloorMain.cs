@@ -292,6 +292,7 @@ namespace Blues
 				{
 					Widgets.Label(labelContainerRomance, "BluesFrenMin".Translate(ThrowSet.FrenMin));
 				}
+				GUI.color = Color.white;
 				Rect settingContainerMovingCom = listingStandard.GetRect(24f);
 				Rect settingMovingCom = new Rect(settingContainerMovingCom.x, settingContainerMovingCom.y, settingContainerMovingCom.width * .4f, settingContainerMovingCom.height);
 				Rect settingContainerMoveRomanceOperator = new Rect(settingContainerMovingCom.x + settingContainerMovingCom.width * .47f, settingContainerMovingCom.y - 5f, settingContainerMovingCom.width * .05f, settingContainerMovingCom.height);
@@ -341,6 +342,7 @@ namespace Blues
 
 				GUI.color = Color.gray;
 				Widgets.Label(labelAnimalMoveCom, "BluesAnimalCap".Translate(100 - ThrowSet.animalRed));
+				GUI.color = Color.white;
 
 				Rect settingContainerAnimalMovingCom = listingStandard.GetRect(24f);
 				Rect settingAnimalMovingCom = new Rect(settingContainerAnimalMovingCom.x, settingContainerAnimalMovingCom.y, settingContainerAnimalMovingCom.width * .4f, settingContainerAnimalMovingCom.height);
