@@ -59,21 +59,18 @@ namespace Blues
        .FailOnSomeonePhysicallyInteracting(CarryTargetInd);
             yield return Toils_Haul.StartCarryThing(CarryTargetInd, false, false, false, true, false);
             yield return Toils_Goto.GotoCell(DestCellInd, PathEndMode.OnCell);
-            Toil dropToil = new Toil
+            yield return new Toil
             {
                 initAction = delegate
                 {
                     // The GotoCell toil before this uses OnCell, so the carrier's own position is
                     // the chosen destination, and Direct placement puts the pawn on exactly that
                     // cell.
-                    IntVec3 carryTarget = pawn.Position;
                     Thing thing;
-                    pawn.carryTracker.TryDropCarriedThing(carryTarget, ThingPlaceMode.Direct, out thing, null);
+                    pawn.carryTracker.TryDropCarriedThing(pawn.Position, ThingPlaceMode.Direct, out thing, null);
                 },
                 defaultCompleteMode = ToilCompleteMode.Instant
             };
-            yield return dropToil;
-            yield break;
         }
 
     }

@@ -58,7 +58,7 @@ namespace Blues
 		{
 			get
 			{
-				return movingRed == 0 ? 99f : 1f - ((float)movingRed * 0.01f);
+				return movingRed == 0 ? 99f : 1f - (movingRed * 0.01f);
 			}
 		}
 
@@ -66,7 +66,7 @@ namespace Blues
 		{
 			get
 			{
-				return animalRed == 0 ? 99f : 1f - ((float)animalRed * 0.01f);
+				return animalRed == 0 ? 99f : 1f - (animalRed * 0.01f);
 			}
 		}
 
@@ -93,7 +93,7 @@ namespace Blues
 
 		public override string SettingsCategory()
 		{
-			return ("BluesThrowMain").Translate();
+			return "BluesThrowMain".Translate();
 		}
 
 		public string GetOperatorLabel(int i)
@@ -314,7 +314,7 @@ namespace Blues
 				// only then; the value is kept while hidden.
 				if (ThrowSet.humanCond > 1)
 				{
-					ThrowSet.frenMin = (int)Widgets.HorizontalSlider(settingContainerRomance, (float)ThrowSet.frenMin, 0f, 100f);
+					ThrowSet.frenMin = (int)Widgets.HorizontalSlider(settingContainerRomance, ThrowSet.frenMin, 0f, 100f);
 				}
 
 				listingStandard.Gap(30);
@@ -351,7 +351,7 @@ namespace Blues
 				// operator.
 				Rect settingContainerTrained = new Rect(settingContainerAnimalMovingCom.x + settingContainerAnimalMovingCom.width * .575f, settingContainerAnimalMovingCom.y - 5f, settingContainerAnimalMovingCom.width * .2f, settingContainerAnimalMovingCom.height);
 
-				ThrowSet.animalRed = (int)Widgets.HorizontalSlider(settingAnimalMovingCom, (float)ThrowSet.animalRed, 0f, 100f);
+				ThrowSet.animalRed = (int)Widgets.HorizontalSlider(settingAnimalMovingCom, ThrowSet.animalRed, 0f, 100f);
 
 				if (Widgets.ButtonText(settingContainerMoveTrainedOperator, GetOperatorLabel(ThrowSet.animalCond), false))
 
