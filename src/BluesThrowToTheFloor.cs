@@ -6,7 +6,6 @@
  * and the cell as target B. JobDriver_CarryTo then walks to the pawn, lifts it, walks to the cell
  * and drops it there.
  */
-using System;
 using System.Collections.Generic;
 using RimWorld;
 using Verse;
@@ -45,7 +44,6 @@ namespace Blues
         public override bool TryMakePreToilReservations(bool errorOnFailed)
         {
             return pawn.Reserve(CarryTarget, job, 1, -1, null, errorOnFailed);
-
         }
 
         protected override IEnumerable<Toil> MakeNewToils()
@@ -55,8 +53,8 @@ namespace Blues
             base.AddFailCondition(() => !ThrowSet.enableMod);
             this.FailOnDestroyedOrNull(CarryTargetInd);
             yield return Toils_Goto.GotoThing(CarryTargetInd, PathEndMode.ClosestTouch)
-       .FailOnDespawnedNullOrForbidden(CarryTargetInd)
-       .FailOnSomeonePhysicallyInteracting(CarryTargetInd);
+                .FailOnDespawnedNullOrForbidden(CarryTargetInd)
+                .FailOnSomeonePhysicallyInteracting(CarryTargetInd);
             yield return Toils_Haul.StartCarryThing(CarryTargetInd, false, false, false, true, false);
             yield return Toils_Goto.GotoCell(DestCellInd, PathEndMode.OnCell);
             yield return new Toil
@@ -112,9 +110,9 @@ namespace Blues
 
         public override bool SelectedPawnValid(Pawn pawn, FloatMenuContext context)
         {
-// Only awake colonists or colony slaves that are neither dead nor downed qualify, and a current
-// job the player may not interrupt hides the option.
-if ((!pawn.IsColonist && !pawn.IsSlaveOfColony) || pawn.DeadOrDowned || !pawn.Awake()) return false;
+            // Only awake colonists or colony slaves that are neither dead nor downed qualify, and a
+            // current job the player may not interrupt hides the option.
+            if ((!pawn.IsColonist && !pawn.IsSlaveOfColony) || pawn.DeadOrDowned || !pawn.Awake()) return false;
             else if (pawn.jobs?.curJob != null && !pawn.jobs.curJob.def.playerInterruptible) return false;
             else return base.SelectedPawnValid(pawn, context);
         }
@@ -128,7 +126,7 @@ if ((!pawn.IsColonist && !pawn.IsSlaveOfColony) || pawn.DeadOrDowned || !pawn.Aw
             else if (pawn.Downed) return true;
             else if (DoWeHaveAProblem(pawn)) return false;
 
-            else if (pawn.AnimalOrWildMan() )
+            else if (pawn.AnimalOrWildMan())
             {
                 // The cond setting picks the rule: 1 accepts only impaired targets, 2 accepts
                 // impaired or trusted ones, 3 needs both. With animalCond 3, an impaired animal
@@ -165,15 +163,13 @@ if ((!pawn.IsColonist && !pawn.IsSlaveOfColony) || pawn.DeadOrDowned || !pawn.Aw
             return pawn.relations?.OpinionOf(taker) >= ThrowSet.FrenMin;
         }
 
-        public static Boolean DoWeHaveAProblem(Pawn takee)
+        public static bool DoWeHaveAProblem(Pawn takee)
         {
             if (takee.HostileTo(Faction.OfPlayer) && !ThrowSet.allowEnemy) return true;
             else return false;
         }
         protected override FloatMenuOption GetSingleOptionFor(Pawn clickedPawn, FloatMenuContext context)
-         {
-
-           
+        {
             Pawn clicker = context.FirstSelectedPawn;
 
             // An unreachable target still gets a menu entry, shown disabled with the reason.
