@@ -99,61 +99,61 @@ namespace Blues
 		public string GetOperatorLabel(int i)
 		{
 			// Values outside 1–3 keep this default key: 1 shows no operator, 2 "or", 3 "and".
-			string ops = "BluesOpNone";
+			string key = "BluesOpNone";
 			switch (i)
 			{
 				case 1:
-					ops = "BluesOpNone";
+					key = "BluesOpNone";
 					break;
 				case 2:
-					ops = "BluesOpOr";
+					key = "BluesOpOr";
 					break;
 				case 3:
-					ops = "BluesOpAnd";
+					key = "BluesOpAnd";
 					break;
 			}
-			return ops.Translate();
+			return key.Translate();
 		}
 
 		public TaggedString AnimalHoist(int i)
 		{
 			// Same fallback as the operator label: anything outside 1–3 shows the tamed text.
-			string more = "BluesAnimalHoistTamed";
+			string key = "BluesAnimalHoistTamed";
 			switch (i)
 			{
 				case 1:
-					more = "BluesAnimalHoistTamed";
+					key = "BluesAnimalHoistTamed";
 					break;
 				case 2:
-					more = "BluesAnimalHoistTrained";
+					key = "BluesAnimalHoistTrained";
 					break;
 				case 3:
-					more = "BluesAnimalHoistBonded";
+					key = "BluesAnimalHoistBonded";
 					break;
 			}
-			return more.Translate();
+			return key.Translate();
 		}
 
 		public string GetDynamicHumanTitle()
 		{
-			string triggerMoving = "Blues";
+			string titleKey;
 			// A reduction of 0 means the movement test admits everyone, so the keys switch to the
 			// Always or OnlyB variants that carry no percentage.
 			bool hasRedMoving = ThrowSet.movingRed > 0;
 			int scopeMoving = 100 - ThrowSet.movingRed;
-			int scopeRomance = ThrowSet.FrenMin;
+			int scopeOpinion = ThrowSet.FrenMin;
 
 			if (ThrowSet.humanCond == 1)
 			{
-				triggerMoving = hasRedMoving ? "BluesHumansOnlyA" : "BluesHumansAlways";
+				titleKey = hasRedMoving ? "BluesHumansOnlyA" : "BluesHumansAlways";
 			}
 			else if (ThrowSet.humanCond == 2)
 			{
-				triggerMoving = hasRedMoving ? "BluesHumansOr" : "BluesHumansAlways";
+				titleKey = hasRedMoving ? "BluesHumansOr" : "BluesHumansAlways";
 			}
 			else
 			{
-				triggerMoving = hasRedMoving ? "BluesHumansAnd" : "BluesHumansOnlyB";
+				titleKey = hasRedMoving ? "BluesHumansAnd" : "BluesHumansOnlyB";
 			}
 
 			// Arguments must match what each key expects. With humanCond 2 both numbers are passed
@@ -162,29 +162,29 @@ namespace Blues
 			// applies.
 			if (ThrowSet.humanCond == 3 && hasRedMoving)
 			{
-				return triggerMoving.Translate(scopeMoving, scopeRomance);
+				return titleKey.Translate(scopeMoving, scopeOpinion);
 			}
 			if (ThrowSet.humanCond == 2)
 			{
-				return triggerMoving.Translate(scopeMoving, scopeRomance);
+				return titleKey.Translate(scopeMoving, scopeOpinion);
 			}
 			if (ThrowSet.humanCond == 1 && hasRedMoving)
 			{
-				return triggerMoving.Translate(scopeMoving);
+				return titleKey.Translate(scopeMoving);
 			}
 			if (ThrowSet.humanCond == 1)
 			{
-				return triggerMoving.Translate();
+				return titleKey.Translate();
 			}
 
-			return triggerMoving.Translate(scopeRomance);
+			return titleKey.Translate(scopeOpinion);
 
 		}
 
 
 		public string GetDynamicAnimalTitle()
 		{
-			string triggerMoving = "";
+			string titleKey = "";
 			bool hasRedMoving = ThrowSet.animalRed > 0;
 			int scopeMoving = 100 - ThrowSet.animalRed;
 
@@ -192,54 +192,54 @@ namespace Blues
 
 			if (ThrowSet.animalCond == 1)
 			{
-				triggerMoving = hasRedMoving ? "BluesAnimalsOnlyA" : "BluesAnimalsAlways";
+				titleKey = hasRedMoving ? "BluesAnimalsOnlyA" : "BluesAnimalsAlways";
 			}
 			if (ThrowSet.animalCond == 2)
 			{
-				triggerMoving = hasRedMoving ? "BluesAnimalsOr" : "BluesAnimalsAlways";
+				titleKey = hasRedMoving ? "BluesAnimalsOr" : "BluesAnimalsAlways";
 			}
 			if (ThrowSet.animalCond == 3)
 			{
-				triggerMoving = hasRedMoving ? "BluesAnimalsAnd" : "BluesAnimalsOnlyB";
+				titleKey = hasRedMoving ? "BluesAnimalsAnd" : "BluesAnimalsOnlyB";
 			}
 
 			// The training level is translated separately and passed as an argument, so the
 			// heading names the current requirement.
-			string triggerTrained = "";
+			string trainedKey = "";
 
 			if (ThrowSet.trainMin == 1)
 			{
-				triggerTrained = "BluesAnimalCond1";
+				trainedKey = "BluesAnimalCond1";
 			}
 			if (ThrowSet.trainMin == 2)
 			{
-				triggerTrained = "BluesAnimalCond2";
+				trainedKey = "BluesAnimalCond2";
 			}
 			if (ThrowSet.trainMin == 3)
 			{
-				triggerTrained = "BluesAnimalCond3";
+				trainedKey = "BluesAnimalCond3";
 			}
 
 			// Same branch order as the human heading; the final return covers animalCond 3 with
 			// animalRed 0 and passes only the training text.
 			if (ThrowSet.animalCond == 3 && hasRedMoving)
 			{
-				return triggerMoving.Translate(scopeMoving, triggerTrained.Translate());
+				return titleKey.Translate(scopeMoving, trainedKey.Translate());
 			}
 			if (ThrowSet.animalCond == 2)
 			{
-				return triggerMoving.Translate(scopeMoving, triggerTrained.Translate());
+				return titleKey.Translate(scopeMoving, trainedKey.Translate());
 			}
 			if (ThrowSet.animalCond == 1 && hasRedMoving)
 			{
-				return triggerMoving.Translate(scopeMoving);
+				return titleKey.Translate(scopeMoving);
 			}
 			if (ThrowSet.animalCond == 1)
 			{
-				return triggerMoving.Translate();
+				return titleKey.Translate();
 			}
 
-			return triggerMoving.Translate(triggerTrained.Translate());
+			return titleKey.Translate(trainedKey.Translate());
 
 		}
 
@@ -266,10 +266,10 @@ namespace Blues
 
 				Rect textRect = listingStandard.GetRect(24f);
 
-				string str = ThrowSet.useCarryText ? "BluesMenuTextCarry".Translate() : "BluesMenuTextThrow".Translate();
+				string menuText = ThrowSet.useCarryText ? "BluesMenuTextCarry".Translate() : "BluesMenuTextThrow".Translate();
 
 
-				if (Widgets.ButtonText(textRect.LeftPart(0.4f), "BluesMenuTextOption".Translate(str)))
+				if (Widgets.ButtonText(textRect.LeftPart(0.4f), "BluesMenuTextOption".Translate(menuText)))
 				{
 					ThrowSet.useCarryText = !ThrowSet.useCarryText;
 				}
@@ -283,25 +283,25 @@ namespace Blues
 				// Labels use a left column of 42.5% and a right column starting at 57.5%, leaving
 				// the middle free for the operator button drawn below.
 				Rect labelMoveCom = new Rect(labelContainerMoveCom.x, labelContainerMoveCom.y, labelContainerMoveCom.width * .425f, labelContainerMoveCom.height);
-				Rect labelContainerRomance = new Rect(labelContainerMoveCom.x + labelContainerMoveCom.width * .575f, labelContainerMoveCom.y, labelContainerMoveCom.width * .425f, labelContainerMoveCom.height);
+				Rect labelContainerOpinion = new Rect(labelContainerMoveCom.x + labelContainerMoveCom.width * .575f, labelContainerMoveCom.y, labelContainerMoveCom.width * .425f, labelContainerMoveCom.height);
 
 				GUI.color = Color.gray;
 				// Shows the cap as a percentage: movingRed 50 displays 50, matching MovCap 0.5.
 				Widgets.Label(labelMoveCom, "BluesMovingCap".Translate(100 - ThrowSet.movingRed));
 				if (ThrowSet.humanCond > 1)
 				{
-					Widgets.Label(labelContainerRomance, "BluesFrenMin".Translate(ThrowSet.FrenMin));
+					Widgets.Label(labelContainerOpinion, "BluesFrenMin".Translate(ThrowSet.FrenMin));
 				}
 				GUI.color = Color.white;
 				Rect settingContainerMovingCom = listingStandard.GetRect(24f);
 				Rect settingMovingCom = new Rect(settingContainerMovingCom.x, settingContainerMovingCom.y, settingContainerMovingCom.width * .4f, settingContainerMovingCom.height);
-				Rect settingContainerMoveRomanceOperator = new Rect(settingContainerMovingCom.x + settingContainerMovingCom.width * .47f, settingContainerMovingCom.y - 5f, settingContainerMovingCom.width * .05f, settingContainerMovingCom.height);
-				Rect settingContainerRomance = new Rect(settingContainerMovingCom.x + settingContainerMovingCom.width * .575f, settingContainerMovingCom.y, settingContainerMovingCom.width * .425f, settingContainerMovingCom.height);
+				Rect settingContainerMoveOpinionOperator = new Rect(settingContainerMovingCom.x + settingContainerMovingCom.width * .47f, settingContainerMovingCom.y - 5f, settingContainerMovingCom.width * .05f, settingContainerMovingCom.height);
+				Rect settingContainerOpinion = new Rect(settingContainerMovingCom.x + settingContainerMovingCom.width * .575f, settingContainerMovingCom.y, settingContainerMovingCom.width * .425f, settingContainerMovingCom.height);
 
 				// The slider returns a float; the cast truncates it to a whole percent.
 				ThrowSet.movingRed = (int)Widgets.HorizontalSlider(settingMovingCom, ThrowSet.movingRed, 0f, 100f);
 
-				if (Widgets.ButtonText(settingContainerMoveRomanceOperator, GetOperatorLabel(ThrowSet.humanCond), false))
+				if (Widgets.ButtonText(settingContainerMoveOpinionOperator, GetOperatorLabel(ThrowSet.humanCond), false))
 
 				{
 					// Each click cycles the human rule 1 → 2 → 3 → 1.
@@ -314,7 +314,7 @@ namespace Blues
 				// only then; the value is kept while hidden.
 				if (ThrowSet.humanCond > 1)
 				{
-					ThrowSet.frenMin = (int)Widgets.HorizontalSlider(settingContainerRomance, ThrowSet.frenMin, 0f, 100f);
+					ThrowSet.frenMin = (int)Widgets.HorizontalSlider(settingContainerOpinion, ThrowSet.frenMin, 0f, 100f);
 				}
 
 				listingStandard.Gap(30);
