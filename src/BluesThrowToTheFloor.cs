@@ -110,8 +110,8 @@ namespace Blues
 
         public override bool SelectedPawnValid(Pawn pawn, FloatMenuContext context)
         {
-            // Only awake colonists or colony slaves that are neither dead nor downed qualify, and a
-            // current job the player may not interrupt hides the option.
+            // Only awake colonists or colony slaves that are neither dead nor downed qualify, and a current
+            // job the player may not interrupt hides the option.
             if ((!pawn.IsColonist && !pawn.IsSlaveOfColony) || pawn.DeadOrDowned || !pawn.Awake()) return false;
             else if (pawn.jobs?.curJob != null && !pawn.jobs.curJob.def.playerInterruptible) return false;
             else return base.SelectedPawnValid(pawn, context);

@@ -99,20 +99,20 @@ namespace Blues
 		public string GetOperatorLabel(int i)
 		{
 			// Values outside 1–3 keep this default key: 1 shows no operator, 2 "or", 3 "and".
-			string key = "BluesOpNone";
+			string ops = "BluesOpNone";
 			switch (i)
 			{
 				case 1:
-					key = "BluesOpNone";
+					ops = "BluesOpNone";
 					break;
 				case 2:
-					key = "BluesOpOr";
+					ops = "BluesOpOr";
 					break;
 				case 3:
-					key = "BluesOpAnd";
+					ops = "BluesOpAnd";
 					break;
 			}
-			return key.Translate();
+			return ops.Translate();
 		}
 
 		public TaggedString AnimalHoist(int i)
